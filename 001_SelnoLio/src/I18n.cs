@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Effects;
+using System.Windows.Media.Effects;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Collections.Generic;

@@ -222,7 +222,7 @@ namespace SelnoLio
             // Both Close and Cancel do nothing while a run is active. The Closing handler blocks
             // the window from closing as well.
             _closeBtn.Click += (s, e) => { if (!_running) Close(); };
-            UiKit.AttachIconHover(_closeBtn, () => _palette, isCloseButton: true);
+            UiKit.AttachIconHover(_closeBtn, () => _palette, isClose: true);
 
             rightSide.Children.Add(_langBtn);
             rightSide.Children.Add(_closeBtn);
