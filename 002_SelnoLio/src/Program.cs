@@ -516,7 +516,7 @@ namespace SelnoLio
             _outerGrid.Children.Add(_mainBorder);
             Content = _outerGrid;
 
-            SetAgentChoices(new List<string>());
+            SetAgentChoices(new List<string>(), 0);
             ApplyTheme(_palette);
             ApplyLocalizedStrings();
             UpdateInstallEnabled();
@@ -545,7 +545,7 @@ namespace SelnoLio
                 new Thread(() =>
                 {
                     List<string> found = InstallKit.DetectAgents();
-                    Dispatcher.BeginInvoke(new Action(() => SetAgentChoices(found)));
+                    Dispatcher.BeginInvoke(new Action(() => SetAgentChoices(found, found.Count > 0 ? 1 : 2)));
                 }) { IsBackground = true }.Start();
 
                 // Auto-update mode starts the install by itself once the window is up.
@@ -651,9 +651,9 @@ namespace SelnoLio
 
         /// <summary>
         /// Rebuilds the agent chips: one per detected agent, then Skip. The first detected agent
-        /// is chosen; with none, Skip is.
+        /// is chosen; with none, Skip is. scanState is stored as _agentScanState.
         /// </summary>
-        private void SetAgentChoices(List<string> found)
+        private void SetAgentChoices(List<string> found, int scanState)
         {
             _agentChips.Clear();
             _agentChoices.Children.Clear();
@@ -677,8 +677,7 @@ namespace SelnoLio
                 _agentChoices.Children.Add(chip);
             }
             _agentChoice = ids[0];
-            // The constructor's empty list stands for a scan that has not finished yet.
-            if (_clock.IsRunning) _agentScanState = found.Count > 0 ? 1 : 2;
+            _agentScanState = scanState;
             _agentStatusTxt.Text = I18n.T(_agentScanState == 1 ? "agent_scan_done" : _agentScanState == 2 ? "agent_none" : "agent_scanning");
             StyleAgentChips();
         }
