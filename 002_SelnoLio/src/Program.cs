@@ -148,6 +148,8 @@ namespace SelnoLio
         private readonly Button _closeBtn;
 
         private readonly TextBlock _heroTitleTxt;
+        private readonly System.Windows.Shapes.Ellipse _heroHalo;
+        private readonly PathShape _heroGlint;
         private readonly TextBlock _heroSubTxt;
 
         private readonly TextBlock _dirLbl;
@@ -329,10 +331,24 @@ namespace SelnoLio
             // Hero: the product name in the "da ni" gradient, with a line that follows the run.
             StackPanel hero = new StackPanel { Orientation = Orientation.Vertical, Margin = new Thickness(24, 4, 24, 12) };
             _heroTitleTxt = NewText("SolmeTor", 24, FontWeights.Bold);
+            // A glint on a soft halo sits after the name, like the splash's landed star.
+            _heroHalo = new System.Windows.Shapes.Ellipse { Width = 30, Height = 30 };
+            _heroGlint = new PathShape
+            {
+                Data = BrandArtFactory.CreateGlintCrossGeometry(9),
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
+            };
+            Grid glint = new Grid { Margin = new Thickness(2, 0, 0, 10), VerticalAlignment = VerticalAlignment.Center };
+            glint.Children.Add(_heroHalo);
+            glint.Children.Add(_heroGlint);
+            StackPanel heroHead = new StackPanel { Orientation = Orientation.Horizontal };
+            heroHead.Children.Add(_heroTitleTxt);
+            heroHead.Children.Add(glint);
             _heroSubTxt = NewText(I18n.T("hero_subtitle"), 12, FontWeights.Normal);
             _heroSubTxt.TextWrapping = TextWrapping.Wrap;
             _heroSubTxt.Margin = new Thickness(0, 3, 0, 0);
-            hero.Children.Add(_heroTitleTxt);
+            hero.Children.Add(heroHead);
             hero.Children.Add(_heroSubTxt);
             root.Children.Add(hero);
 
@@ -825,7 +841,17 @@ namespace SelnoLio
         {
             _palette = p;
             _shadowEffect.Opacity = p.ShadowOpacity;
-            _mainBorder.Background = new SolidColorBrush(p.SurfaceBg);
+            _mainBorder.Background = new LinearGradientBrush
+            {
+                StartPoint = new Point(0, 0),
+                EndPoint = new Point(0, 1),
+                GradientStops = new GradientStopCollection
+                {
+                    new GradientStop(p.BgTop, 0.0),
+                    new GradientStop(p.BgMid, 0.5),
+                    new GradientStop(p.BgBot, 1.0),
+                },
+            };
             _mainBorder.BorderBrush = new SolidColorBrush(p.CardBorder);
 
             _miniSpark.Fill = BrandArtFactory.CreateSparkGradient(p);
@@ -837,6 +863,8 @@ namespace SelnoLio
             _closeBtn.Foreground = new SolidColorBrush(p.TextMuted);
 
             _heroTitleTxt.Foreground = BrandArtFactory.CreateDaniGradient(p);
+            _heroHalo.Fill = new RadialGradientBrush(p.HaloCenter, p.HaloMid);
+            _heroGlint.Fill = BrandArtFactory.CreateSparkGradient(p);
             _heroSubTxt.Foreground = new SolidColorBrush(p.TextSecondary);
 
             foreach (TextBlock lbl in new TextBlock[] { _dirLbl, _projDirLbl, _agentLbl })
