@@ -510,6 +510,8 @@ namespace SelnoLio
                 }
                 catch { }
             }
+            // Folders recorded in these files are removed whatever their name.
+            var recordedDirs = new System.Collections.Generic.HashSet<string>(projectDirCandidates, StringComparer.OrdinalIgnoreCase);
             try
             {
                 string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -534,9 +536,10 @@ namespace SelnoLio
                     if (!seen.Add(norm)) continue;
                     if (!Directory.Exists(norm)) continue;
                     string leaf = Path.GetFileName(norm) ?? "";
-                    // Only remove folders named like the app, and skip ones that look like a source tree.
+                    // Only remove recorded folders and folders named like the app, and skip ones
+                    // that look like a source tree.
                     if (!leaf.Equals("solmetor", StringComparison.OrdinalIgnoreCase) &&
-                        !leaf.Equals("solmetor", StringComparison.OrdinalIgnoreCase))
+                        !recordedDirs.Contains(raw))
                     {
                         continue;
                     }

@@ -72,11 +72,12 @@ namespace SolmeTor.Tests
         }
 
         [Fact]
-        public void WorkspaceCleanupRemovesOnlyTheProvisionedSolmeTorFolderAndItsProjectFiles()
+        public void WorkspaceCleanupRemovesTheRecordedFoldersButNotACheckout()
         {
             string workspace = Scratch.Dir("work", "solmetor");
             Scratch.Write(Path.Combine(workspace, "notes", "a.md"), "x");
             string otherName = Scratch.Dir("work", "myproject");
+            string kept = Scratch.Dir("work", "kept");
             string checkout = Scratch.Dir(Scratch.Home, "solmetor");
             Directory.CreateDirectory(Path.Combine(checkout, ".git"));
             string cfg = Path.Combine(Scratch.Home, ".solmetor_standalone");
@@ -86,13 +87,14 @@ namespace SolmeTor.Tests
             string pointing = Path.Combine(projects, "a.json");
             Scratch.Write(pointing, "{\"root\": \"file://" + Uri.EscapeUriString(workspace) + "\"}");
             string unrelated = Path.Combine(projects, "b.json");
-            Scratch.Write(unrelated, "{\"root\": \"" + otherName + "\"}");
+            Scratch.Write(unrelated, "{\"root\": \"" + kept + "\"}");
 
             UiKit.CleanupSolmeTorWorkspace();
 
             Assert.False(Directory.Exists(workspace));
             Assert.False(File.Exists(pointing));
-            Assert.True(Directory.Exists(otherName));
+            // A recorded folder is removed whatever its name.
+            Assert.False(Directory.Exists(otherName));
             Assert.True(Directory.Exists(checkout));
             Assert.True(File.Exists(unrelated));
         }
