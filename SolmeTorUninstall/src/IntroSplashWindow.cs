@@ -203,18 +203,17 @@ _wordLeft=(WinW-fullTextWidth)*0.5;_wordTop=(WinH-lineHeight)*0.5;
 var characterList=new[]{"H","e","y","D","a","n","i"};
 var isBoldGlyph=new[]{false,false,false,true,true,true,true};
 var startTimes=new[]{0.63,0.71,0.79,0.88,0.955,1.025,1.09};
-var centerX=new double[7];var centerY=new double[7];
-// Each entry of centerX holds a glyph's left offset, measured as the width of the prefix before
-// it. Each entry of centerY holds that glyph's advance width, with a minimum of 14. Measuring
-// whole prefixes keeps kerning between letters.
+var glyphLeft=new double[7];var glyphAdvance=new double[7];
+// A glyph's left offset is the width of the prefix before it, and its advance width is at least
+// 14. Measuring whole prefixes keeps kerning between letters.
 for(int i=0;i<3;i++){
 double a=i==0?0:new FormattedText("Hey".Substring(0,i),culture,System.Windows.FlowDirection.LeftToRight,mutedTypeface,fontSize,Brushes.Black).WidthIncludingTrailingWhitespace;
 double b=new FormattedText("Hey".Substring(0,i+1),culture,System.Windows.FlowDirection.LeftToRight,mutedTypeface,fontSize,Brushes.Black).WidthIncludingTrailingWhitespace;
-centerX[i]=a;centerY[i]=Math.Max(14,b-a);}
+glyphLeft[i]=a;glyphAdvance[i]=Math.Max(14,b-a);}
 for(int i=0;i<4;i++){
 double a=i==0?0:new FormattedText("Dani".Substring(0,i),culture,System.Windows.FlowDirection.LeftToRight,boldTypeface,fontSize,Brushes.Black).WidthIncludingTrailingWhitespace;
 double b=new FormattedText("Dani".Substring(0,i+1),culture,System.Windows.FlowDirection.LeftToRight,boldTypeface,fontSize,Brushes.Black).WidthIncludingTrailingWhitespace;
-centerX[3+i]=_daniX+a;centerY[3+i]=Math.Max(14,b-a);}
+glyphLeft[3+i]=_daniX+a;glyphAdvance[3+i]=Math.Max(14,b-a);}
 var heySolid=new SolidColorBrush(_palette.WordmarkHey);heySolid.Freeze();
 for(int i=0;i<7;i++){
 bool bold=isBoldGlyph[i];
@@ -226,8 +225,8 @@ if(bold){
 // Each bold glyph takes the slice [lu0,lu1] of a gradient that spans all of "Dani", so the
 // separately drawn letters read as one continuous gradient. Math.Max(1,...) prevents a divide by
 // zero when the width is zero.
-double lu0=Math.Max(0,(centerX[i]-_daniX)/Math.Max(1,_daniW));
-double lu1=Math.Min(1,(centerX[i]-_daniX+centerY[i])/Math.Max(1,_daniW));
+double lu0=Math.Max(0,(glyphLeft[i]-_daniX)/Math.Max(1,_daniW));
+double lu1=Math.Min(1,(glyphLeft[i]-_daniX+glyphAdvance[i])/Math.Max(1,_daniW));
 var lgd=new LinearGradientBrush();lgd.StartPoint=new System.Windows.Point(0,0);lgd.EndPoint=new System.Windows.Point(1,0);
 lgd.GradientStops=new GradientStopCollection{
 new GradientStop(SampleDaniColor(lu0),0),
@@ -235,13 +234,13 @@ new GradientStop(SampleDaniColor((lu0+lu1)*0.5),0.5),
 new GradientStop(SampleDaniColor(lu1),1)};
 lgd.Freeze();fill=lgd;}
 // Glyphs scale about their horizontal middle, at 54% of the line height.
-double ox=centerY[i]*0.5,oy=lineHeight*0.54;
+double ox=glyphAdvance[i]*0.5,oy=lineHeight*0.54;
 var glyphScale=new ScaleTransform(1,1,ox,oy);var glyphTrans=new TranslateTransform(0,0);
 var gg=new TransformGroup();gg.Children.Add(glyphScale);gg.Children.Add(glyphTrans);
 var visual=new System.Windows.Shapes.Path{Data=geom,Fill=fill,Opacity=0,IsHitTestVisible=false,RenderTransform=gg};
-Canvas.SetLeft(visual,_wordLeft+centerX[i]);Canvas.SetTop(visual,_wordTop);
+Canvas.SetLeft(visual,_wordLeft+glyphLeft[i]);Canvas.SetTop(visual,_wordTop);
 _fxCanvas.Children.Add(visual);
-_glyphs.Add(new GlyphSlot{Visual=visual,HomeX=_wordLeft+centerX[i],HomeY=_wordTop,CenterOffsetX=ox,CenterOffsetY=oy,StartS=startTimes[i],Scale=glyphScale,Trans=glyphTrans});}
+_glyphs.Add(new GlyphSlot{Visual=visual,HomeX=_wordLeft+glyphLeft[i],HomeY=_wordTop,CenterOffsetX=ox,CenterOffsetY=oy,StartS=startTimes[i],Scale=glyphScale,Trans=glyphTrans});}
 // This overlay repeats the wordmark with the same font, weights and gap at the same position, so
 // the shimmer mask lines up with the glyphs.
 _shimmerWordmark=new StackPanel{Orientation=System.Windows.Controls.Orientation.Horizontal,VerticalAlignment=System.Windows.VerticalAlignment.Top,HorizontalAlignment=System.Windows.HorizontalAlignment.Left,IsHitTestVisible=false,Opacity=0};
@@ -260,11 +259,11 @@ var sj=new ScaleTransform(1,1);var rj=new System.Windows.Media.RotateTransform(0
 var tgj=new TransformGroup();tgj.Children.Add(sj);tgj.Children.Add(rj);tgj.Children.Add(tj);
 var wake=new Ellipse{Width=2,Height=2,Fill=i>16?_coolBrush:_warmBrush,RenderTransformOrigin=new System.Windows.Point(0.5,0.5),RenderTransform=tgj,Opacity=0};
 Canvas.SetLeft(wake,-1);Canvas.SetTop(wake,-1);_fxCanvas.Children.Add(wake);
-var scoreFade=new ScaleTransform(1,1);var fadeRot=new System.Windows.Media.RotateTransform(0);var fadeTrans=new TranslateTransform(0,0);
-var tgfade=new TransformGroup();tgfade.Children.Add(scoreFade);tgfade.Children.Add(fadeRot);tgfade.Children.Add(fadeTrans);
-var wakeCore=new Ellipse{Width=2,Height=2,Fill=_warmBrush,RenderTransformOrigin=new System.Windows.Point(0.5,0.5),RenderTransform=tgfade,Opacity=0};
+var coreScale=new ScaleTransform(1,1);var coreRot=new System.Windows.Media.RotateTransform(0);var coreTrans=new TranslateTransform(0,0);
+var tgCore=new TransformGroup();tgCore.Children.Add(coreScale);tgCore.Children.Add(coreRot);tgCore.Children.Add(coreTrans);
+var wakeCore=new Ellipse{Width=2,Height=2,Fill=_warmBrush,RenderTransformOrigin=new System.Windows.Point(0.5,0.5),RenderTransform=tgCore,Opacity=0};
 Canvas.SetLeft(wakeCore,-1);Canvas.SetTop(wakeCore,-1);_fxCanvas.Children.Add(wakeCore);
-_wakeSegs.Add(new WakeSegment{Outer=wake,Core=wakeCore,OuterScale=sj,OuterRot=rj,OuterTrans=tj,CoreScale=scoreFade,CoreRot=fadeRot,CoreTrans=fadeTrans});}
+_wakeSegs.Add(new WakeSegment{Outer=wake,Core=wakeCore,OuterScale=sj,OuterRot=rj,OuterTrans=tj,CoreScale=coreScale,CoreRot=coreRot,CoreTrans=coreTrans});}
 // Random is unseeded, so the spark layout differs on every run.
 var rnd=new Random();
 for(int i=0;i<18;i++){
@@ -363,7 +362,7 @@ slot.Trans.X=22*(1-moveE);slot.Trans.Y=24*(1-moveE);
 double popU=0.42;double pop=u<=popU?EaseGlyph(u/popU):1-EaseGlyph((u-popU)/(1-popU));
 double scale=1+0.25*pop;
 slot.Scale.ScaleX=scale;slot.Scale.ScaleY=scale;
-double opacOut=Math.Min(1,u/0.34);double veil=opacOut*opacOut*(3-2*opacOut);
+double fadeIn=Math.Min(1,u/0.34);double veil=fadeIn*fadeIn*(3-2*fadeIn);
 slot.Visual.Opacity=veil;}
 // The trail fades between 1.75 s and 2.09 s and is fully gone once flight passes 0.25.
 double comaBrighten=ThemeHelper.Clamp01(1-flight*4)*(1-EaseVeil(ThemeHelper.Clamp01((tSec-1.75)/0.34)));
@@ -437,31 +436,31 @@ double spawnSweepU=EaseSweep(ThemeHelper.Clamp01((m.SpawnS-SweepStartS)/SweepDur
 double cmx=_startSx+(_finalSx-_startSx)*spawnSweepU+m.JitX;
 double cmy=_startSy+(_finalSy-_startSy)*spawnSweepU+StarArcY(spawnSweepU)+m.JitY;
 double cDs=Math.Cos(m.Ang),cSn=Math.Sin(m.Ang);
-double scale=3+m.Reach*prog;
+double travel=3+m.Reach*prog;
 double curlLat=m.Curl*Math.Pow(r,1.65),driftV=m.DriftY*Math.Pow(r,1.55);
 // Curl is applied perpendicular to the mote's direction of travel, and drift is added vertically.
-double px=cmx+cDs*scale-cSn*curlLat;
-double py=cmy+cSn*scale+cDs*curlLat+driftV;
+double px=cmx+cDs*travel-cSn*curlLat;
+double py=cmy+cSn*travel+cDs*curlLat+driftV;
 double ease=Math.Min(1,r/0.16);
 double opac=Math.Pow(1-r,m.FadePow);
 double twk=0.7+0.3*Math.Sin(r*m.TwinkleRad+m.TwinklePhase);
 double ph=ThemeHelper.Clamp01(ease*opac*twk*moteAlive);
-double termG=1-(1-m.ScaleEnd)*r;
+double lifeScale=1-(1-m.ScaleEnd)*r;
 if(m.IsStar){
-double glowW=m.Size*2.2*termG;
+double glowW=m.Size*2.2*lifeScale;
 m.HaloDot.Width=glowW*2;m.HaloDot.Height=glowW*2;
 Canvas.SetLeft(m.HaloDot,px-glowW);Canvas.SetTop(m.HaloDot,py-glowW);
 m.HaloDot.Opacity=ThemeHelper.Clamp01(0.56*ph*(dark?1:0.78));
-m.StarScale.ScaleX=termG;m.StarScale.ScaleY=termG;
+m.StarScale.ScaleX=lifeScale;m.StarScale.ScaleY=lifeScale;
 m.StarRot.Angle=m.InitRot+m.SpinDeg*prog;
 m.StarTrans.X=px;m.StarTrans.Y=py;
 m.StarPath.Opacity=ThemeHelper.Clamp01(0.96*ph);
 }else{
-double w=m.Size*termG;
+double w=m.Size*lifeScale;
 m.BokehDot.Width=w*2;m.BokehDot.Height=w*2;
 Canvas.SetLeft(m.BokehDot,px-w);Canvas.SetTop(m.BokehDot,py-w);
 m.BokehDot.Opacity=ThemeHelper.Clamp01(0.78*ph*(dark?1:0.78));}}
-double teeP=ThemeHelper.Clamp01((tSec-0.02)/0.22);
+double auraInP=ThemeHelper.Clamp01((tSec-0.02)/0.22);
 double fullP=ThemeHelper.Clamp01((tSec-0.06)/0.46);
 double fullEase=EaseSweep(fullP);
 // This boost is 1.38 at the start of the sweep and falls to 1 at landing.
@@ -470,7 +469,7 @@ double coreW=OpticalGlintEnv((tSec-1.56)/0.35);
 double tailW=OpticalGlintEnv((tSec-1.77)/0.35);
 double flareSpark=Math.Max(coreW,tailW*0.94)*(1-flight);
 double auraIntensity=OpticalGlintEnv((tSec-0.12)/0.46)*(1-sNorm*0.75);
-double auraO=ThemeHelper.Clamp01((dark?0.42:0.28)*teeP*(1-flight));
+double auraO=ThemeHelper.Clamp01((dark?0.42:0.28)*auraInP*(1-flight));
 double auraSz=46*jewelBoost;_jewelAura.Width=auraSz;_jewelAura.Height=auraSz;
 Canvas.SetLeft(_jewelAura,cometX-auraSz*0.5);Canvas.SetTop(_jewelAura,cometY-auraSz*0.5);
 _jewelAura.Opacity=auraO;
