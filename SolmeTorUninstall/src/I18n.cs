@@ -411,12 +411,12 @@ namespace SelnoLio
                     Foreground = new SolidColorBrush(cur ? p.TextPrimary : p.TextSecondary),
                     VerticalAlignment = VerticalAlignment.Center };
                 Grid.SetColumn(lbl, 0); rowG.Children.Add(lbl);
-                TextBlock code2 = new TextBlock { Text = (cur ? "✓ " : "") + code.ToUpperInvariant(),
+                TextBlock codeLbl = new TextBlock { Text = (cur ? "✓ " : "") + code.ToUpperInvariant(),
                     FontFamily = new FontFamily("Segoe UI"), FontSize = 10.5, FontWeight = FontWeights.SemiBold,
                     Foreground = new SolidColorBrush(cur ? p.SparkMid : p.TextMuted),
                     Margin = new Thickness(12, 0, 0, 0), HorizontalAlignment = HorizontalAlignment.Right,
                     VerticalAlignment = VerticalAlignment.Center };
-                Grid.SetColumn(code2, 1); rowG.Children.Add(code2);
+                Grid.SetColumn(codeLbl, 1); rowG.Children.Add(codeLbl);
                 row.Child = rowG;
                 // The current language keeps its highlight, so hover colouring is only attached to
                 // the other rows. Otherwise leaving the current row would clear its highlight.

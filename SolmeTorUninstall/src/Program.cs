@@ -27,8 +27,7 @@ namespace SelnoLio
             {
                 for (int i = 0; i < args.Length; i++)
                 {
-                    string raw = args[i] ?? "";
-                    string a = raw.Trim();
+                    string a = (args[i] ?? "").Trim();
                     string k = a.ToLowerInvariant();
                     if (k == "--from-temp")
                         fromTemp = true;
@@ -94,11 +93,11 @@ namespace SelnoLio
                     // Overwrite is enabled so a leftover runner with the same name does not make
                     // the copy throw and block the relay.
                     File.Copy(exePath, tempUninst, true);
-                    string args2 = "--from-temp --dir=\"" + target + "\"" + (quiet ? " --quiet" : "");
+                    string relayArgs = "--from-temp --dir=\"" + target + "\"" + (quiet ? " --quiet" : "");
                     var psi = new System.Diagnostics.ProcessStartInfo
                     {
                         FileName = tempUninst,
-                        Arguments = args2,
+                        Arguments = relayArgs,
                         WorkingDirectory = Path.GetTempPath(),
                         UseShellExecute = false
                     };

@@ -204,9 +204,9 @@ namespace SelnoLio
                 string baseDir = (AppDomain.CurrentDomain.BaseDirectory ?? "").TrimEnd('\\', '/');
                 if (!string.IsNullOrEmpty(baseDir))
                 {
-                    string a = Path.Combine(baseDir, "SolmeTorServer.exe");
-                    string u = Path.Combine(baseDir, "SolmeTorUninstall.exe");
-                    if (File.Exists(a) || File.Exists(u)) return baseDir;
+                    string serverExe = Path.Combine(baseDir, "SolmeTorServer.exe");
+                    string uninstallExe = Path.Combine(baseDir, "SolmeTorUninstall.exe");
+                    if (File.Exists(serverExe) || File.Exists(uninstallExe)) return baseDir;
                 }
             }
             catch { }
@@ -216,11 +216,11 @@ namespace SelnoLio
                 @"Software\Microsoft\Windows\CurrentVersion\Uninstall\SolmeTor",
                 @"Software\Microsoft\Windows\CurrentVersion\Uninstall\SolmeTorStandalone"
             };
-            foreach (string kain in uninstallPaths)
+            foreach (string keyPath in uninstallPaths)
             {
                 try
                 {
-                    using (RegistryKey k = Registry.CurrentUser.OpenSubKey(kain))
+                    using (RegistryKey k = Registry.CurrentUser.OpenSubKey(keyPath))
                     {
                         if (k == null) continue;
                         object il = k.GetValue("InstallLocation");
