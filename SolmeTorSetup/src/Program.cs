@@ -41,11 +41,11 @@ namespace SelnoLio
             // path calls Shutdown when its last window closes.
             app.ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown;
 
-            // ダークテーマ検出
+            // Follows the Windows dark theme.
             bool isDark = ThemeHelper.IsWindowsDarkTheme();
             var theme = ThemePalette.Create(isDark);
 
-            // 引数パース（v1.1.16）
+            // Argument parsing
             bool isAutoUpdateMode = false;
             string overrideDir = null;
             if (args != null)
@@ -74,7 +74,7 @@ namespace SelnoLio
                 }
             }
 
-            // 自動アップデートモード（--auto-update/--silent 指定）では、スプラッシュを出さず直行
+            // Auto-update mode (--auto-update, --silent and the like) skips the splash.
             if (isAutoUpdateMode)
             {
                 var installer = new InstallerWindow(theme, overrideDir, isAutoUpdateMode);
@@ -84,10 +84,9 @@ namespace SelnoLio
                 return;
             }
 
-            // 通常の手動起動: スプラッシュ -> Installer
+            // A normal start by hand: the splash, then the installer.
             bool installerOpened = false;
-            IntroSplashWindow splash = null;
-            splash = new IntroSplashWindow(theme, () =>
+            IntroSplashWindow splash = new IntroSplashWindow(theme, () =>
             {
                 // Set before the installer is built, so the splash's Closed handler does not shut
                 // the app down.

@@ -106,7 +106,7 @@ namespace SelnoLio
                 }
                 catch
                 {
-                    // Nao bloqueia silenciosamente: prossegue desinstalar deste processo (pode falhar por lock no .exe).
+                    // No silent stop: the uninstall goes on in this process (it may fail on the locked exe).
                 }
             }
 
